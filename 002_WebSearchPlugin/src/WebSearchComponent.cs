@@ -9,6 +9,7 @@ using SearchLibrary;
 using SearchLibrary.GUI;
 using SearchLibrary.Plugin;
 using SearchLibrary.Common;
+using WebMediaSearchPlugin;
 
 namespace WebSearchPlugin
 {
