@@ -10,7 +10,7 @@ using Xunit;
 public class LoadTests
 {
     // Loads a plug-in as the host does: its assembly's global ThisPluginInterface, by reflection.
-    public static SearchPluginWrapper load(Type pluginClass, out PluginInterface pi)
+    internal static SearchPluginWrapper load(Type pluginClass, out PluginInterface pi)
     {
         pi = (PluginInterface)Activator.CreateInstance(pluginClass.Assembly.GetType("ThisPluginInterface"));
         return pi.getPlugin();

@@ -1,0 +1,162 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using SearchLibrary;
+using SearchLibrary.GUI;
+using SearchLibrary.Plugin;
+using WebMediaSearchPlugin;
+using WebSearchPlugin;
+using Xunit;
+
+// Starts the stand-in search service on a free loopback port and makes it every request's proxy.
+public class ServiceFixture : IDisposable
+{
+    private SearchService service;
+
+    public ServiceFixture()
+    {
+        service = new SearchService(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "catalog.xml"));
+        WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + service.start(0));
+    }
+
+    public void Dispose()
+    {
+        service.stop();
+    }
+}
+
+public class SearchTests : IClassFixture<ServiceFixture>
+{
+    private static T component<T>(Type pluginClass) where T : SearchComponent
+    {
+        PluginInterface pi;
+        SearchComponent c = LoadTests.load(pluginClass, out pi).getSearchComponent();
+        c.noGUIMode = true;
+        return (T)c;
+    }
+
+    private static WebMediaSearchComponent media()
+    {
+        MediaRuleTests.clearSettings("Online Media Search");
+        return component<WebMediaSearchComponent>(typeof(WebResult));
+    }
+
+    private static string[] titles(ArrayList results)
+    {
+        return results.Cast<WebResult>().Select(r => r.getTitle()).ToArray();
+    }
+
+    [Fact]
+    public void MediaSearchFindsImagesAndVideosGroupedByDimensions()
+    {
+        WebMediaSearchComponent c = media();
+        c.setGrouping(c.groupingByStr);
+        ArrayList groups = c.performSearch("moon");
+        Assert.Equal(11, c.currentResults.Count);
+        WebResult first = (WebResult)c.currentResults[0];
+        Assert.Equal("Full moon over the bay", first.getTitle());
+        Assert.Equal("http://photos.example/moon/bay.jpg", first.getURL());
+        Assert.Equal("photos.example", first.getDomain());
+        Assert.Equal(24000, first.getFileSize());
+        Assert.Equal(18000, first.getDimensionArea());
+        Assert.Equal("Image", first.getMediaType());
+        Assert.Equal("Video", ((WebResult)c.currentResults[10]).getMediaType());
+        Assert.Equal(new[] { "photos.example", "astro.example", "space.example", "kids.example", "edu.example", "All Others" },
+            c.domainTypes.Cast<FilterType>().Select(t => t.name).ToArray());
+        Assert.Equal(3, ((FilterType)c.domainTypes[5]).count);
+        Assert.Equal(new[] { "Small", "Medium", "Full Screen", "Very Large" },
+            groups.Cast<Grouping>().Select(g => g.groupingName).ToArray());
+        Assert.Equal(new[] { "Full moon over the bay", "Moon drawing" }, titles(((Grouping)groups[0]).results));
+        Assert.Equal(3, ((Grouping)groups[3]).results.Count);
+        Assert.Same(groups, c.getLastResults());
+    }
+
+    [Fact]
+    public void WebSearchRanksInServiceOrderWithCountryAndSimilarPages()
+    {
+        MediaRuleTests.clearSettings("Web Search");
+        WebSearchComponent c = component<WebSearchComponent>(typeof(WebSearchComponent));
+        ArrayList groups = c.performSearch("moon");
+        Assert.Equal(new[] { "The Moon - an introduction", "Moon mission archive", "Moon calendar" }, titles(((Grouping)groups[0]).results));
+        Assert.Equal("missions.example", ((WebResult)c.currentResults[1]).getDomain());
+        Assert.Equal("1", ((Header)c.getColumnHeaders()[2]).provideMatch((Result)c.currentResults[1]));
+
+        c.sortDesc = true;
+        c.sortResultsBy((Header)c.getColumnHeaders()[0]);
+        Assert.Equal(new[] { "The Moon - an introduction", "Moon mission archive", "Moon calendar" }, titles(c.filteredResults));
+        c.sortDesc = false;
+        c.sortResultsBy((Header)c.getColumnHeaders()[2]);
+
+        c.excludeSimilar = false;
+        Assert.Equal(4, c.performSearch("moon").Cast<Grouping>().Single().results.Count);
+        c.cntCode = "uk";
+        Assert.Equal(new[] { "The Moon - an introduction", "The Moon - an introduction" }, titles(c.performSearch("moon").Cast<Grouping>().Single().results));
+        c.excludeAdult = false;
+        c.cntCode = "";
+        Assert.Contains("Moon night club", titles(c.performSearch("moon night").Cast<Grouping>().Single().results));
+    }
+
+    [Fact]
+    public void AdultEntriesComeOnlyWhenNotExcluded()
+    {
+        WebMediaSearchComponent c = media();
+        c.performSearch("moon");
+        Assert.DoesNotContain("Moon bathing", titles(c.currentResults));
+        c.excludeAdult = false;
+        c.performSearch("moon");
+        Assert.Contains("Moon bathing", titles(c.currentResults));
+    }
+
+    [Fact]
+    public void AnEmptyQueryAsksNothingAndCountsTheSearch()
+    {
+        WebMediaSearchComponent c = media();
+        // The service would answer an empty query with its whole catalog.
+        Assert.Empty(c.performSearch(""));
+        Assert.Empty(c.currentResults);
+        c.performSearch("");
+        SearchLibrary.Common.RegistryAccess ra = new SearchLibrary.Common.RegistryAccess();
+        ra.openRegistry("Online Media Search");
+        Assert.Equal(2, ra.getSetting("numberOfSearches"));
+        ra.closeRegistry();
+        WebSearchComponent web = component<WebSearchComponent>(typeof(WebSearchComponent));
+        Assert.Empty(web.performSearch(""));
+    }
+
+    [Fact]
+    public void FiltersNarrowTheSearchByMediaTypeDimensionsAndSite()
+    {
+        WebMediaSearchComponent c = media();
+        c.performSearch("moon");
+        ((FilterType)c.mediaTypes[1]).setAllowed(false);
+        c.filterResults(true);
+        Assert.Equal(9, c.filteredResults.Count);
+        Assert.Equal(2, ((FilterType)c.mediaTypes[1]).count);
+        ((FilterType)c.dimensionTypes[0]).setAllowed(false);
+        c.filterResults(true);
+        Assert.DoesNotContain("Moon drawing", titles(c.filteredResults));
+        Assert.Equal(7, c.filteredResults.Count);
+        // The sites are counted anew from what the first two filters let through.
+        Assert.Equal("space.example", ((FilterType)c.domainTypes[0]).name);
+        ((FilterType)c.domainTypes[0]).setAllowed(false);
+        c.filterResults(false);
+        Assert.Equal(5, c.filteredResults.Count);
+        Assert.DoesNotContain("space.example", c.filteredResults.Cast<WebResult>().Select(r => r.getDomain()));
+    }
+
+    [Fact]
+    public void ThumbnailsDownloadAtOnceAtLevelThree()
+    {
+        WebMediaSearchComponent c = media();
+        c.performSearch("moon");
+        WebResult first = (WebResult)c.currentResults[0];
+        for (int i = 0; i < 100 && first.getThumbnailImage() == null; i++)
+            Thread.Sleep(50);
+        Assert.NotNull(first.getThumbnailImage());
+        Assert.Equal(75, first.getThumbnailImage().Width);
+        c.closingNow();
+    }
+}
