@@ -487,6 +487,7 @@ namespace WebMediaSearchPlugin
 
 				preview_label.Image = currentWebResult.getThumbnailImage().GetThumbnailImage(width, height, null, System.IntPtr.Zero);
 				preview_label.ImageAlign = ContentAlignment.TopLeft;
+				preview_label.Visible = true;
 
 			}
 		}

@@ -212,7 +212,7 @@ public class SearchService
 		using (MemoryStream png = new MemoryStream())
 		{
 			using (Graphics g = Graphics.FromImage(bitmap))
-				g.Clear(Color.White);
+				g.Clear(Color.LightGray);
 			bitmap.Save(png, ImageFormat.Png);
 			return png.ToArray();
 		}
