@@ -159,4 +159,100 @@ public class SearchTests : IClassFixture<ServiceFixture>
         Assert.Equal(75, first.getThumbnailImage().Width);
         c.closingNow();
     }
+
+    [Fact]
+    public void ThumbnailsDownloadOnceTheRowShowsAtLevelTwo()
+    {
+        MediaRuleTests.clearSettings("Online Media Search");
+        SearchLibrary.Common.RegistryAccess ra = new SearchLibrary.Common.RegistryAccess();
+        ra.openRegistry("Online Media Search");
+        ra.writeSetting("thumbnailDownload", 2);
+        ra.closeRegistry();
+        PluginInterface pi;
+        SearchPluginWrapper plugin = LoadTests.load(typeof(WebResult), out pi);
+        plugin.getSearchComponent().noGUIMode = true;
+        plugin.getSearchComponent().performSearch("moon");
+        WebResult first = (WebResult)((WebMediaSearchComponent)plugin.getSearchComponent()).currentResults[0];
+        Thread.Sleep(500);
+        Assert.Null(first.getThumbnailImage());
+
+        System.Windows.Forms.Form form;
+        Row row = RowTests.row(plugin, out form);
+        row.setResult(first);
+        System.Windows.Forms.Label preview = (System.Windows.Forms.Label)row.Controls[2];
+        for (int i = 0; i < 100 && preview.Image == null; i++)
+        {
+            System.Windows.Forms.Application.DoEvents();
+            Thread.Sleep(50);
+        }
+        Assert.NotNull(first.getThumbnailImage());
+        Assert.NotNull(preview.Image);
+        form.Close();
+    }
+
+    // Types a query into the plug-in's bar and pumps messages until the search has finished.
+    private static System.Windows.Forms.Form typeQuery(SearchPluginWrapper plugin, string query, Action<System.Windows.Forms.Control> setOptions)
+    {
+        bool finished = false;
+        plugin.setSearchFinishedHandler(delegate { finished = true; });
+        System.Windows.Forms.Form form = new System.Windows.Forms.Form();
+        form.Controls.Add(plugin.getSearchBar());
+        form.Show();
+        for (int i = 0; i < 10; i++)
+        {
+            System.Windows.Forms.Application.DoEvents();
+            Thread.Sleep(50);
+        }
+        setOptions(plugin.getSearchBar());
+        finished = false;
+        plugin.getSearchBar().Controls.Find("textQuery", true)[0].Text = query;
+        for (int i = 0; i < 200 && !finished; i++)
+        {
+            System.Windows.Forms.Application.DoEvents();
+            Thread.Sleep(50);
+        }
+        Assert.True(finished);
+        System.Windows.Forms.Application.DoEvents();
+        return form;
+    }
+
+    [Fact]
+    public void TypingInTheMediaBarSearchesAndItsFilterBoxesFilter()
+    {
+        MediaRuleTests.clearSettings("Online Media Search");
+        PluginInterface pi;
+        SearchPluginWrapper plugin = LoadTests.load(typeof(WebResult), out pi);
+        WebMediaSearchComponent c = (WebMediaSearchComponent)plugin.getSearchComponent();
+        System.Windows.Forms.Form form = typeQuery(plugin, "moon", delegate { });
+        Assert.Equal(11, c.filteredResults.Count);
+        System.Windows.Forms.Control bar = plugin.getSearchBar();
+        System.Windows.Forms.Control media = bar.Controls.Find("mediaTypeChooser", true)[0];
+        Assert.Equal(new[] { "Image (9)", "Video (2)" }, media.Controls.Cast<System.Windows.Forms.Control>().Select(b => b.Text).ToArray());
+        Assert.Equal(6, bar.Controls.Find("fileTypeChooser", true)[0].Controls.Count);
+
+        ((System.Windows.Forms.CheckBox)media.Controls[1]).Checked = false;
+        Assert.Equal(9, c.filteredResults.Count);
+        System.Windows.Forms.CheckBox includeAll = (System.Windows.Forms.CheckBox)bar.Controls.Find("mediaTypeCheckBox", true)[0];
+        Assert.Equal(System.Windows.Forms.CheckState.Indeterminate, includeAll.CheckState);
+        includeAll.CheckState = System.Windows.Forms.CheckState.Unchecked;
+        Assert.Empty(c.filteredResults);
+        includeAll.CheckState = System.Windows.Forms.CheckState.Checked;
+        Assert.Equal(11, c.filteredResults.Count);
+        bar.Controls.Find("textQuery", true)[0].Text = "";
+        form.Close();
+    }
+
+    [Fact]
+    public void TypingInTheWebBarSearchesWithItsOptions()
+    {
+        MediaRuleTests.clearSettings("Web Search");
+        PluginInterface pi;
+        SearchPluginWrapper plugin = LoadTests.load(typeof(WebSearchComponent), out pi);
+        WebSearchComponent c = (WebSearchComponent)plugin.getSearchComponent();
+        System.Windows.Forms.Form form = typeQuery(plugin, "moon",
+            bar => ((System.Windows.Forms.CheckBox)bar.Controls.Find("checkSimilar", true)[0]).Checked = false);
+        Assert.False(c.excludeSimilar);
+        Assert.Equal(4, c.filteredResults.Count);
+        form.Close();
+    }
 }
