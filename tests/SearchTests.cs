@@ -153,8 +153,7 @@ public class SearchTests : IClassFixture<ServiceFixture>
         WebMediaSearchComponent c = media();
         c.performSearch("moon");
         WebResult first = (WebResult)c.currentResults[0];
-        for (int i = 0; i < 100 && first.getThumbnailImage() == null; i++)
-            Thread.Sleep(50);
+        pumpUntil(() => first.getThumbnailImage() != null, 100);
         Assert.NotNull(first.getThumbnailImage());
         Assert.Equal(75, first.getThumbnailImage().Width);
         c.closingNow();
@@ -180,14 +179,20 @@ public class SearchTests : IClassFixture<ServiceFixture>
         Row row = RowTests.row(plugin, out form);
         row.setResult(first);
         System.Windows.Forms.Label preview = (System.Windows.Forms.Label)row.Controls[2];
-        for (int i = 0; i < 100 && preview.Image == null; i++)
+        pumpUntil(() => preview.Image != null, 100);
+        Assert.NotNull(first.getThumbnailImage());
+        Assert.NotNull(preview.Image);
+        form.Close();
+    }
+
+    // Handles window messages every 50 ms until done or the given number of rounds has passed.
+    private static void pumpUntil(Func<bool> done, int rounds)
+    {
+        for (int i = 0; i < rounds && !done(); i++)
         {
             System.Windows.Forms.Application.DoEvents();
             Thread.Sleep(50);
         }
-        Assert.NotNull(first.getThumbnailImage());
-        Assert.NotNull(preview.Image);
-        form.Close();
     }
 
     // Types a query into the plug-in's bar and pumps messages until the search has finished.
@@ -198,19 +203,11 @@ public class SearchTests : IClassFixture<ServiceFixture>
         System.Windows.Forms.Form form = new System.Windows.Forms.Form();
         form.Controls.Add(plugin.getSearchBar());
         form.Show();
-        for (int i = 0; i < 10; i++)
-        {
-            System.Windows.Forms.Application.DoEvents();
-            Thread.Sleep(50);
-        }
+        pumpUntil(() => false, 10);
         setOptions(plugin.getSearchBar());
         finished = false;
         plugin.getSearchBar().Controls.Find("textQuery", true)[0].Text = query;
-        for (int i = 0; i < 200 && !finished; i++)
-        {
-            System.Windows.Forms.Application.DoEvents();
-            Thread.Sleep(50);
-        }
+        pumpUntil(() => finished, 200);
         Assert.True(finished);
         System.Windows.Forms.Application.DoEvents();
         return form;

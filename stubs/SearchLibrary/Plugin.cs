@@ -34,15 +34,15 @@ namespace SearchLibrary.Plugin
 	/// </summary>
 	public abstract class SearchPluginWrapper
 	{
-		public delegate void EventHandler();
+		public delegate void SearchEventHandler();
 
 		public string pluginName;
 		protected SearchComponent searchComponent;
 		protected SearchBar searchBar;
 		protected SearchDetails searchDetails;
-		private EventHandler resultsChangedHandler;
-		private EventHandler searchStartedHandler;
-		private EventHandler searchFinishedHandler;
+		private SearchEventHandler resultsChangedHandler;
+		private SearchEventHandler searchStartedHandler;
+		private SearchEventHandler searchFinishedHandler;
 		private bool resultsChangedEnabled = true;
 
 		public SearchComponent getSearchComponent()
@@ -62,17 +62,17 @@ namespace SearchLibrary.Plugin
 
 		public abstract Row getNewRow();
 
-		public void setResultsChangedHandler(EventHandler inHandler)
+		public void setResultsChangedHandler(SearchEventHandler inHandler)
 		{
 			resultsChangedHandler = inHandler;
 		}
 
-		public void setSearchStartedHandler(EventHandler inHandler)
+		public void setSearchStartedHandler(SearchEventHandler inHandler)
 		{
 			searchStartedHandler = inHandler;
 		}
 
-		public void setSearchFinishedHandler(EventHandler inHandler)
+		public void setSearchFinishedHandler(SearchEventHandler inHandler)
 		{
 			searchFinishedHandler = inHandler;
 		}
