@@ -15,6 +15,13 @@ public class MediaRuleTests
         Registry.CurrentUser.DeleteSubKeyTree(@"Software\SearchLibrary\" + pluginName, false);
     }
 
+    // Leaves both plug-ins as at their first start, whatever a test stored.
+    internal static void clearAllSettings()
+    {
+        clearSettings("Online Media Search");
+        clearSettings("Web Search");
+    }
+
     internal static WebResult result(string url, int width, int height, int size, string mediaType)
     {
         WebResult r = new WebResult("title " + url, "blurb");

@@ -28,8 +28,13 @@ public class ServiceFixture : IDisposable
     }
 }
 
-public class SearchTests : IClassFixture<ServiceFixture>
+public class SearchTests : IClassFixture<ServiceFixture>, IDisposable
 {
+    public void Dispose()
+    {
+        MediaRuleTests.clearAllSettings();
+    }
+
     private static T component<T>(Type pluginClass) where T : SearchComponent
     {
         PluginInterface pi;

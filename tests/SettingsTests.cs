@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Forms;
 using SearchLibrary.Common;
 using SearchLibrary.Plugin;
@@ -5,8 +6,13 @@ using WebMediaSearchPlugin;
 using WebSearchPlugin;
 using Xunit;
 
-public class SettingsTests
+public class SettingsTests : IDisposable
 {
+    public void Dispose()
+    {
+        MediaRuleTests.clearAllSettings();
+    }
+
     private const string media = "Online Media Search";
 
     private static SearchPluginWrapper loadMedia()
