@@ -74,7 +74,7 @@ public class MediaRuleTests
             result("http://e.example/5", 100, 100, 1, "Image"),
             result("http://f.example/6", 100, 100, 1, "Image"),
             result("http://g.example/7", 100, 100, 1, "Image"),
-            result("http://g.example/8", 100, 100, 1, "Image"),
+            result("https://g.example/8", 100, 100, 1, "Image"),
             result("http://h.example/9", 100, 100, 1, "Image"));
         // Very Large is the dimensions' "other": it takes 1500x1000 and 3000x3000, which no band holds.
         FilterType veryLarge = (FilterType)c.dimensionTypes[3];
@@ -83,9 +83,10 @@ public class MediaRuleTests
         veryLarge.setAllowed(false);
         c.filterResults(true);
         Assert.Equal(new[] { "http://a.example/1", "http://www.b.example/2", "http://e.example/5", "http://f.example/6",
-            "http://g.example/7", "http://g.example/8", "http://h.example/9" }, urls(c.filteredResults));
+            "http://g.example/7", "https://g.example/8", "http://h.example/9" }, urls(c.filteredResults));
 
-        // The top five sites get a type each, the most frequent first, then "All Others".
+        // The top five sites get a type each, the most frequent first (g.example by its http and https
+        // addresses), then "All Others".
         Assert.Equal(6, c.domainTypes.Count);
         Assert.Equal("g.example", ((FilterType)c.domainTypes[0]).name);
         Assert.Equal("b.example", ((FilterType)c.domainTypes[2]).name);

@@ -81,12 +81,15 @@ public class RowTests
         try
         {
             mouseDown.Invoke(r, new object[] { new MouseEventArgs(MouseButtons.Left, 2, 5, 5, 0) });
+            // The blurb opens it too, once a double click.
+            mouseDown.Invoke(r.Controls[1], new object[] { new MouseEventArgs(MouseButtons.Left, 2, 5, 5, 0) });
         }
         finally
         {
             Console.SetOut(stdout);
         }
-        Assert.Equal("OpenBrowser: http://a.example/moon.png", output.ToString().Trim());
+        string opened = "OpenBrowser: http://a.example/moon.png" + Environment.NewLine;
+        Assert.Equal(opened + opened, output.ToString());
         form.Close();
     }
 }

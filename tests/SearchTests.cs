@@ -77,6 +77,10 @@ public class SearchTests : IClassFixture<ServiceFixture>, IDisposable
         Assert.Equal(new[] { "Full moon over the bay", "Moon drawing" }, titles(((Grouping)groups[0]).results));
         Assert.Equal(3, ((Grouping)groups[3]).results.Count);
         Assert.Same(groups, c.getLastResults());
+
+        // The words of the query reach the service as one query, "&" and all.
+        c.performSearch("sunset & sea");
+        Assert.Equal(new[] { "Sunset & sea" }, titles(c.currentResults));
     }
 
     [Fact]

@@ -141,6 +141,9 @@ namespace WebMediaSearchPlugin
 				if( components != null )
 					components.Dispose();
 
+				// Stops the wait for a thumbnail, so no download starts for a row that is gone.
+				waitToDownloadThumb.Dispose();
+
 				if (currentWebResult != null)
 					//cancel the thumbnail downloads since we should no longer
 					//have to care about their completions.
@@ -177,9 +180,8 @@ namespace WebMediaSearchPlugin
 					{
 						Label label = (Label) labels[i];
 						Header header = (SearchLibrary.GUI.Header) headers[i];
-						// The height is taken from Top before Top is reassigned, so it uses the
-						// label's previous position.
-						label.Height = rowHeight1 - label.Top;
+						// The label reaches from yLevel down to the bottom of the primary row.
+						label.Height = rowHeight1 - yLevel;
 						label.Top = yLevel;
 
 
@@ -317,7 +319,6 @@ namespace WebMediaSearchPlugin
 		/// </summary>
 		private void DisplayRow_Load(object sender, System.EventArgs e)
 		{
-			label_multiline.MouseDown += new MouseEventHandler(this.mouseClick);
 			label_multiline.MouseMove += new MouseEventHandler(this.Row_MouseMove_1);
 			label_multiline.MouseLeave += new EventHandler(this.Row_MouseLeave);
 			positionControls();

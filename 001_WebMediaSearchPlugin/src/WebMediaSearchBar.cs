@@ -471,13 +471,18 @@ namespace WebMediaSearchPlugin{
        
 
         /// <summary>
-        /// Runs on the worker thread. The handler is only created here, so
-        /// call_threaded_updateAndArrangeFilters does nothing until a search has run.
+        /// Runs on the worker thread, so the controls are read on the UI thread. The handler is
+        /// only created here, so call_threaded_updateAndArrangeFilters does nothing until a search
+        /// has run.
         /// </summary>
         public void performSearch(){
             updateAndArrangeFiltersHandler = new UpdateAndArrangeFiltersHandler(updateAndArrangeFilters);
-            searchComponent.excludeAdult = checkAdult.Checked;
-            searchComponent.performSearch(textQuery.Text);
+            string query = null;
+            Invoke(new MethodInvoker(delegate{
+                searchComponent.excludeAdult = checkAdult.Checked;
+                query = textQuery.Text;
+            }));
+            searchComponent.performSearch(query);
         }
 
 
@@ -641,8 +646,9 @@ namespace WebMediaSearchPlugin{
                     mediaTypeCheckBox.CheckState = CheckState.Indeterminate;
                 }
             }
-            // Passing false leaves the domain chooser's list as it is.
-            filterResults(false);
+            // A media type change passes true, so the domain list is rebuilt from the filtered
+            // results, as for dimensions.
+            filterResults(true);
         }
 
         public void dimensionTypesChanged(){

@@ -303,7 +303,7 @@ namespace WebMediaSearchPlugin
 		
 		
 		//here's where we need to hit up servers for both photo and video searches
-		string url = "http://api.search.yahoo.com/ImageSearchService/V1/imageSearch?appid=YOUR_APP_ID" + "&query=" + query + "&results=" + maxResults + sAdult;
+		string url = "http://api.search.yahoo.com/ImageSearchService/V1/imageSearch?appid=YOUR_APP_ID" + "&query=" + Uri.EscapeDataString(query) + "&results=" + maxResults + sAdult;
 		
 		Stream imageStream = Internet.getOnlineStream(url);
 		ArrayList wRs = new ArrayList();
@@ -312,7 +312,8 @@ namespace WebMediaSearchPlugin
 {
 			XmlDataDocument doc = new XmlDataDocument();
 			doc.XmlResolver = null;
-			doc.Load(imageStream);
+			using (imageStream)
+				doc.Load(imageStream);
 			
 			XmlNodeList lstXmlData = doc.GetElementsByTagName("Result") ;
 			
@@ -329,7 +330,7 @@ namespace WebMediaSearchPlugin
 		// message and whatever results were already parsed.
 		if (mediaDownloadOk)
 {
-			url = "http://api.search.yahoo.com/VideoSearchService/V1/videoSearch?appid=YOUR_APP_ID" + "&query=" + query + "&results=" + maxResults + sAdult;
+			url = "http://api.search.yahoo.com/VideoSearchService/V1/videoSearch?appid=YOUR_APP_ID" + "&query=" + Uri.EscapeDataString(query) + "&results=" + maxResults + sAdult;
 		
 			imageStream = Internet.getOnlineStream(url);
 			
@@ -337,7 +338,8 @@ namespace WebMediaSearchPlugin
 {
 				XmlDataDocument doc = new XmlDataDocument();
 				doc.XmlResolver = null;
-				doc.Load(imageStream);
+				using (imageStream)
+					doc.Load(imageStream);
 				XmlNodeList lstXmlData = doc.GetElementsByTagName("Result") ;
 				// Offsetting by the image count keeps relevance unique across both lists, e.g. 50
 				// images rank 0-49 and videos start at 50.

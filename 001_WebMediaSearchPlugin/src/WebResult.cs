@@ -119,6 +119,10 @@ namespace WebMediaSearchPlugin
             {
                 webAddr = webAddr.Substring("http://".Length);
             }
+            else if (webAddr.ToLower().StartsWith("https://"))
+            {
+                webAddr = webAddr.Substring("https://".Length);
+            }
             if (webAddr.ToLower().StartsWith("www."))
             {
                 webAddr = webAddr.Substring("www.".Length);
