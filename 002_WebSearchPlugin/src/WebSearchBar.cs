@@ -277,20 +277,24 @@ namespace WebSearchPlugin
 
         public void performSearch()
         {
-            // Read from a worker thread; textQuery and countryBox are accessed without Invoke.
-            string query = textQuery.Text;
-            // Options are copied only for a non-empty query; an empty query still reaches the
-            // component, which clears the results.
-            if((query != null) && (!query.Equals(""))) 
+            string query = null;
+            // Runs on the search thread, so the controls are read on the UI thread.
+            Invoke(new MethodInvoker(delegate
             {
-                // assign all vars
-                searchComponent.cntCode = (string) countryCodes[countryBox.SelectedIndex];
-                searchComponent.excludeAdult = checkAdult.Checked;
-                searchComponent.excludeSimilar = checkSimilar.Checked;
-            }
+                query = textQuery.Text;
+                // Options are copied only for a non-empty query; an empty query still reaches the
+                // component, which clears the results.
+                if((query != null) && (!query.Equals(""))) 
+                {
+                    // assign all vars
+                    searchComponent.cntCode = (string) countryCodes[countryBox.SelectedIndex];
+                    searchComponent.excludeAdult = checkAdult.Checked;
+                    searchComponent.excludeSimilar = checkSimilar.Checked;
+                }
+            }));
             // SelectedIndex must be valid here: countryCodes is filled in Load, so a search before
             // Load would fail on the null list.
-            searchComponent.performSearch(textQuery.Text);
+            searchComponent.performSearch(query);
         }
 
         private void textQuery_TextChanged_1(object sender, System.EventArgs e)

@@ -235,7 +235,8 @@ namespace WebSearchPlugin
                 XmlDataDocument xmlDoc = new XmlDataDocument();
                 // With no resolver, external entities and DTDs in the response are not fetched.
                 xmlDoc.XmlResolver = null;
-                xmlDoc.Load(dataStream);
+                using(dataStream)
+                    xmlDoc.Load(dataStream);
 
                 // Relevance comes from document order: the first Result gets rank 0.
                 XmlNodeList resultNodes = xmlDoc.GetElementsByTagName("Result");
