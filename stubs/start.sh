@@ -4,8 +4,8 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 case "${1:-}" in
-	001) dll=001_WebMediaSearchPlugin/bin/Debug/net48/WebMediaSearchPlugin.dll ;;
-	002) dll=002_WebSearchPlugin/bin/Debug/net48/WebSearchPlugin.dll ;;
+	001) dll=WebMediaSearchPlugin/bin/Debug/net48/WebMediaSearchPlugin.dll ;;
+	002) dll=WebSearchPlugin/bin/Debug/net48/WebSearchPlugin.dll ;;
 	*) echo "usage: $0 001|002" >&2; exit 2 ;;
 esac
 host=stubs/SearchHost/bin/Debug/net48/SearchHost.exe
