@@ -234,7 +234,7 @@ public class SearchTests : IClassFixture<ServiceFixture>, IDisposable
         System.Windows.Forms.Control bar = plugin.getSearchBar();
         System.Windows.Forms.Control media = bar.Controls.Find("mediaTypeChooser", true)[0];
         Assert.Equal(new[] { "Image (9)", "Video (2)" }, media.Controls.Cast<System.Windows.Forms.Control>().Select(b => b.Text).ToArray());
-        Assert.Equal(6, bar.Controls.Find("fileTypeChooser", true)[0].Controls.Count);
+        Assert.Equal(6, bar.Controls.Find("domainTypeChooser", true)[0].Controls.Count);
 
         ((System.Windows.Forms.CheckBox)media.Controls[1]).Checked = false;
         Assert.Equal(9, c.filteredResults.Count);

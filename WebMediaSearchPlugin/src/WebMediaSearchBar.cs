@@ -30,10 +30,10 @@ namespace WebMediaSearchPlugin{
         private System.Windows.Forms.CheckBox checkAdult;
         private System.Windows.Forms.Label searchLabel;
         private System.Windows.Forms.Label yahoo;
-        private System.Windows.Forms.Panel fileTypePanel;
-        private SearchLibrary.GUI.FilterChooser fileTypeChooser;
-        private System.Windows.Forms.Button fileTypeClose;
-        private System.Windows.Forms.CheckBox fileTypeCheckBox;
+        private System.Windows.Forms.Panel domainTypePanel;
+        private SearchLibrary.GUI.FilterChooser domainTypeChooser;
+        private System.Windows.Forms.Button domainTypeClose;
+        private System.Windows.Forms.CheckBox domainTypeCheckBox;
         private System.Windows.Forms.Label header_back_domain;
         /// <summary>
         /// Required designer variable.
@@ -90,11 +90,11 @@ namespace WebMediaSearchPlugin{
             dimensionTypePanel.Height = header_back_dimension_type.Height + dimensionTypeChooser.Height;
 
             //Domain Filter
-            fileTypeChooser.setStateChangeHandler(new FilterChooser.StateChangeHandler(domainTypesChanged));
-            fileTypeChooser.setFilterTypes(searchComponent.domainTypes);
+            domainTypeChooser.setStateChangeHandler(new FilterChooser.StateChangeHandler(domainTypesChanged));
+            domainTypeChooser.setFilterTypes(searchComponent.domainTypes);
             domainTypesChanged();
-            fileTypeClose.Tag = "open";
-            fileTypeClose.Text = "X";
+            domainTypeClose.Tag = "open";
+            domainTypeClose.Text = "X";
 
             arrangeFilters();
 
@@ -131,10 +131,10 @@ namespace WebMediaSearchPlugin{
             this.searchLabel = new System.Windows.Forms.Label();
             this.optionsPanelClose = new System.Windows.Forms.Button();
             this.header_back = new System.Windows.Forms.Label();
-            this.fileTypePanel = new System.Windows.Forms.Panel();
-            this.fileTypeChooser = new SearchLibrary.GUI.FilterChooser();
-            this.fileTypeClose = new System.Windows.Forms.Button();
-            this.fileTypeCheckBox = new System.Windows.Forms.CheckBox();
+            this.domainTypePanel = new System.Windows.Forms.Panel();
+            this.domainTypeChooser = new SearchLibrary.GUI.FilterChooser();
+            this.domainTypeClose = new System.Windows.Forms.Button();
+            this.domainTypeCheckBox = new System.Windows.Forms.CheckBox();
             this.header_back_domain = new System.Windows.Forms.Label();
             this.mediaTypePanel = new System.Windows.Forms.Panel();
             this.mediaTypeChooser = new SearchLibrary.GUI.FilterChooser();
@@ -148,7 +148,7 @@ namespace WebMediaSearchPlugin{
             this.header_back_dimension_type = new System.Windows.Forms.Label();
             ((System.ComponentModel.ISupportInitialize)(this.typingTimer)).BeginInit();
             this.optionsPanel.SuspendLayout();
-            this.fileTypePanel.SuspendLayout();
+            this.domainTypePanel.SuspendLayout();
             this.mediaTypePanel.SuspendLayout();
             this.dimensionTypePanel.SuspendLayout();
             this.SuspendLayout();
@@ -242,53 +242,53 @@ namespace WebMediaSearchPlugin{
             this.header_back.Size = new System.Drawing.Size(176, 24);
             this.header_back.TabIndex = 7;
             // 
-            // fileTypePanel
+            // domainTypePanel
             // 
-            this.fileTypePanel.BackColor = System.Drawing.SystemColors.Control;
-            this.fileTypePanel.Controls.Add(this.fileTypeChooser);
-            this.fileTypePanel.Controls.Add(this.fileTypeClose);
-            this.fileTypePanel.Controls.Add(this.fileTypeCheckBox);
-            this.fileTypePanel.Controls.Add(this.header_back_domain);
-            this.fileTypePanel.Location = new System.Drawing.Point(8, 328);
-            this.fileTypePanel.Name = "fileTypePanel";
-            this.fileTypePanel.Size = new System.Drawing.Size(168, 96);
-            this.fileTypePanel.TabIndex = 15;
-            this.fileTypePanel.Resize += new System.EventHandler(this.fileTypePanel_Resize);
+            this.domainTypePanel.BackColor = System.Drawing.SystemColors.Control;
+            this.domainTypePanel.Controls.Add(this.domainTypeChooser);
+            this.domainTypePanel.Controls.Add(this.domainTypeClose);
+            this.domainTypePanel.Controls.Add(this.domainTypeCheckBox);
+            this.domainTypePanel.Controls.Add(this.header_back_domain);
+            this.domainTypePanel.Location = new System.Drawing.Point(8, 328);
+            this.domainTypePanel.Name = "domainTypePanel";
+            this.domainTypePanel.Size = new System.Drawing.Size(168, 96);
+            this.domainTypePanel.TabIndex = 15;
+            this.domainTypePanel.Resize += new System.EventHandler(this.domainTypePanel_Resize);
             // 
-            // fileTypeChooser
+            // domainTypeChooser
             // 
-            this.fileTypeChooser.Location = new System.Drawing.Point(0, 24);
-            this.fileTypeChooser.Name = "fileTypeChooser";
-            this.fileTypeChooser.Size = new System.Drawing.Size(120, 48);
-            this.fileTypeChooser.TabIndex = 8;
+            this.domainTypeChooser.Location = new System.Drawing.Point(0, 24);
+            this.domainTypeChooser.Name = "domainTypeChooser";
+            this.domainTypeChooser.Size = new System.Drawing.Size(120, 48);
+            this.domainTypeChooser.TabIndex = 8;
             // 
-            // fileTypeClose
+            // domainTypeClose
             // 
-            this.fileTypeClose.BackColor = System.Drawing.Color.RoyalBlue;
-            this.fileTypeClose.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            this.fileTypeClose.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
-            this.fileTypeClose.ForeColor = System.Drawing.Color.White;
-            this.fileTypeClose.Location = new System.Drawing.Point(147, 3);
-            this.fileTypeClose.Name = "fileTypeClose";
-            this.fileTypeClose.Size = new System.Drawing.Size(16, 16);
-            this.fileTypeClose.TabIndex = 6;
-            this.fileTypeClose.Tag = "open";
-            this.fileTypeClose.Text = "X";
-            this.fileTypeClose.Click += new System.EventHandler(this.fileTypeClose_Click);
+            this.domainTypeClose.BackColor = System.Drawing.Color.RoyalBlue;
+            this.domainTypeClose.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.domainTypeClose.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.domainTypeClose.ForeColor = System.Drawing.Color.White;
+            this.domainTypeClose.Location = new System.Drawing.Point(147, 3);
+            this.domainTypeClose.Name = "domainTypeClose";
+            this.domainTypeClose.Size = new System.Drawing.Size(16, 16);
+            this.domainTypeClose.TabIndex = 6;
+            this.domainTypeClose.Tag = "open";
+            this.domainTypeClose.Text = "X";
+            this.domainTypeClose.Click += new System.EventHandler(this.domainTypeClose_Click);
             // 
-            // fileTypeCheckBox
+            // domainTypeCheckBox
             // 
-            this.fileTypeCheckBox.BackColor = System.Drawing.Color.RoyalBlue;
-            this.fileTypeCheckBox.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
-            this.fileTypeCheckBox.ForeColor = System.Drawing.Color.White;
-            this.fileTypeCheckBox.Location = new System.Drawing.Point(8, 0);
-            this.fileTypeCheckBox.Name = "fileTypeCheckBox";
-            this.fileTypeCheckBox.Size = new System.Drawing.Size(144, 24);
-            this.fileTypeCheckBox.TabIndex = 5;
-            this.fileTypeCheckBox.Text = "Include All Domains";
-            this.fileTypeCheckBox.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-            this.fileTypeCheckBox.CheckStateChanged += new System.EventHandler(this.fileTypeCheckBox_CheckStateChanged);
-            this.fileTypeCheckBox.CheckedChanged += new System.EventHandler(this.fileTypeCheckBox_CheckedChanged);
+            this.domainTypeCheckBox.BackColor = System.Drawing.Color.RoyalBlue;
+            this.domainTypeCheckBox.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.domainTypeCheckBox.ForeColor = System.Drawing.Color.White;
+            this.domainTypeCheckBox.Location = new System.Drawing.Point(8, 0);
+            this.domainTypeCheckBox.Name = "domainTypeCheckBox";
+            this.domainTypeCheckBox.Size = new System.Drawing.Size(144, 24);
+            this.domainTypeCheckBox.TabIndex = 5;
+            this.domainTypeCheckBox.Text = "Include All Domains";
+            this.domainTypeCheckBox.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.domainTypeCheckBox.CheckStateChanged += new System.EventHandler(this.domainTypeCheckBox_CheckStateChanged);
+            this.domainTypeCheckBox.CheckedChanged += new System.EventHandler(this.domainTypeCheckBox_CheckedChanged);
             // 
             // header_back_domain
             // 
@@ -414,7 +414,7 @@ namespace WebMediaSearchPlugin{
             this.BackColor = System.Drawing.Color.White;
             this.Controls.Add(this.dimensionTypePanel);
             this.Controls.Add(this.mediaTypePanel);
-            this.Controls.Add(this.fileTypePanel);
+            this.Controls.Add(this.domainTypePanel);
             this.Controls.Add(this.optionsPanel);
             this.Controls.Add(this.yahoo);
             this.Controls.Add(this.label1);
@@ -425,7 +425,7 @@ namespace WebMediaSearchPlugin{
             this.Load += new System.EventHandler(this.WebMediaSearchBar_Load);
             ((System.ComponentModel.ISupportInitialize)(this.typingTimer)).EndInit();
             this.optionsPanel.ResumeLayout(false);
-            this.fileTypePanel.ResumeLayout(false);
+            this.domainTypePanel.ResumeLayout(false);
             this.mediaTypePanel.ResumeLayout(false);
             this.dimensionTypePanel.ResumeLayout(false);
             this.ResumeLayout(false);
@@ -442,7 +442,7 @@ namespace WebMediaSearchPlugin{
             if(reg.openRegistry(thisPlugin.pluginName)){
                 reg.writeSetting("mediaOpen",mediaTypeClose.Tag.ToString());
                 reg.writeSetting("dimensionsOpen",dimensionTypeClose.Tag.ToString());
-                reg.writeSetting("domainOpen",fileTypeClose.Tag.ToString());
+                reg.writeSetting("domainOpen",domainTypeClose.Tag.ToString());
                 reg.writeSetting("optionsOpen",optionsPanelClose.Tag.ToString());
                 reg.closeRegistry();
             }
@@ -532,7 +532,7 @@ namespace WebMediaSearchPlugin{
             int width = this.Width - 2*sideSpacing;
             textQuery.Width = width;
             optionsPanel.Width = width;
-            fileTypePanel.Width = width;
+            domainTypePanel.Width = width;
             mediaTypePanel.Width = width;
             dimensionTypePanel.Width = width;
             header_back.Width = this.Width;
@@ -550,15 +550,15 @@ namespace WebMediaSearchPlugin{
         public void loadSettings(){
             RegistryAccess reg = new RegistryAccess();
             if(reg.openRegistry(thisPlugin.pluginName)){
-                string fileOpen = (string)reg.getSetting("domainOpen");
-                if(fileOpen!=null){
-                    if(fileOpen.Equals("closed")){
-                        fileTypeClose.Tag = "open";
+                string domainOpen = (string)reg.getSetting("domainOpen");
+                if(domainOpen!=null){
+                    if(domainOpen.Equals("closed")){
+                        domainTypeClose.Tag = "open";
                     }else{
-                        fileTypeClose.Tag = "closed";
+                        domainTypeClose.Tag = "closed";
                     }
                     // The handlers ignore sender and args, so passing null is fine here.
-                    fileTypeClose_Click(null,null);
+                    domainTypeClose_Click(null,null);
                 }
                 string optionsOpen = (string)reg.getSetting("optionsOpen");
                 if(optionsOpen!=null){
@@ -569,9 +569,9 @@ namespace WebMediaSearchPlugin{
                     }
                     optionsPanelClose_Click(null,null);
                 }
-                fileOpen = (string)reg.getSetting("dimensionsOpen");
-                if(fileOpen!=null){
-                    if(fileOpen.Equals("closed")){
+                string dimensionsOpen = (string)reg.getSetting("dimensionsOpen");
+                if(dimensionsOpen!=null){
+                    if(dimensionsOpen.Equals("closed")){
                         dimensionTypeClose.Tag = "open";
                     }else{
                         dimensionTypeClose.Tag = "closed";
@@ -601,7 +601,7 @@ namespace WebMediaSearchPlugin{
         }
 
         public void updateDomainFilters(){
-            fileTypeChooser.setFilterTypes(searchComponent.domainTypes);
+            domainTypeChooser.setFilterTypes(searchComponent.domainTypes);
             domainTypesChanged();
         }
 
@@ -695,17 +695,17 @@ namespace WebMediaSearchPlugin{
             }
             if(allin && !allout){
                 
-                if(!fileTypeCheckBox.CheckState.Equals(CheckState.Checked)){
-                    fileTypeCheckBox.CheckState = CheckState.Checked;
+                if(!domainTypeCheckBox.CheckState.Equals(CheckState.Checked)){
+                    domainTypeCheckBox.CheckState = CheckState.Checked;
                 }
             }else if(allout && !allin){
               
-                if(!fileTypeCheckBox.CheckState.Equals(CheckState.Unchecked)){
-                    fileTypeCheckBox.CheckState = CheckState.Unchecked;
+                if(!domainTypeCheckBox.CheckState.Equals(CheckState.Unchecked)){
+                    domainTypeCheckBox.CheckState = CheckState.Unchecked;
                 }
             }else{
-                if(!fileTypeCheckBox.CheckState.Equals(fileTypeCheckBox.CheckState = CheckState.Indeterminate)){
-                    fileTypeCheckBox.CheckState = CheckState.Indeterminate;
+                if(!domainTypeCheckBox.CheckState.Equals(domainTypeCheckBox.CheckState = CheckState.Indeterminate)){
+                    domainTypeCheckBox.CheckState = CheckState.Indeterminate;
                 }
             }
             // Passing false here avoids replacing the domain chooser's types from inside its own
@@ -723,12 +723,12 @@ namespace WebMediaSearchPlugin{
                 searchComponent.filterResults(updateDomains);
                 searchComponent.sortResultsBy(searchComponent.getSortBy());
                 if(updateDomains){
-                    fileTypeChooser.setFilterTypes(searchComponent.domainTypes);
+                    domainTypeChooser.setFilterTypes(searchComponent.domainTypes);
                     arrangeFilters();
                 }
                 mediaTypeChooser.updateTypeCounts();
                 dimensionTypeChooser.updateTypeCounts();
-                fileTypeChooser.updateTypeCounts();
+                domainTypeChooser.updateTypeCounts();
             }
         }
 
@@ -778,14 +778,14 @@ namespace WebMediaSearchPlugin{
                 dimensionTypePanel.Height = header_back_dimension_type.Height + dimensionTypeChooser.Height;
             }
             
-            //File Type
-            fileTypePanel.Top = dimensionTypePanel.Location.Y + dimensionTypePanel.Height + spacing;
-            if(fileTypeClose.Tag!=null && fileTypeClose.Tag.Equals("open")){
-                fileTypePanel.Height = header_back_domain.Height + fileTypeChooser.Height;
+            //Domain
+            domainTypePanel.Top = dimensionTypePanel.Location.Y + dimensionTypePanel.Height + spacing;
+            if(domainTypeClose.Tag!=null && domainTypeClose.Tag.Equals("open")){
+                domainTypePanel.Height = header_back_domain.Height + domainTypeChooser.Height;
             }           
                        
             //Final Bit of Branding
-            yahoo.Top = fileTypePanel.Top+fileTypePanel.Height+spacing;
+            yahoo.Top = domainTypePanel.Top+domainTypePanel.Height+spacing;
             
             //Final bottom panel adjustments
             this.Height = yahoo.Top + yahoo.Height + spacing;
@@ -827,32 +827,32 @@ namespace WebMediaSearchPlugin{
         /// to 3 px before it. At a panel width of 168, the button sits at x = 149 and the checkbox
         /// is 149 - 3 - 8 = 138 wide.
         /// </summary>
-        private void fileTypePanel_Resize(object sender, System.EventArgs e)
+        private void domainTypePanel_Resize(object sender, System.EventArgs e)
         {
             int spacing = 3;
-            int x = fileTypePanel.Width - fileTypeClose.Width-spacing;
-            fileTypeClose.Location = new Point(x,fileTypeClose.Location.Y);
-            fileTypeCheckBox.Width = x-spacing - fileTypeCheckBox.Location.X;
-            header_back_domain.Width = fileTypePanel.Width;
-            fileTypeChooser.Width = fileTypePanel.Width;
+            int x = domainTypePanel.Width - domainTypeClose.Width-spacing;
+            domainTypeClose.Location = new Point(x,domainTypeClose.Location.Y);
+            domainTypeCheckBox.Width = x-spacing - domainTypeCheckBox.Location.X;
+            header_back_domain.Width = domainTypePanel.Width;
+            domainTypeChooser.Width = domainTypePanel.Width;
         }
 
         /// <summary>
         /// A collapsed panel is the header height only, 24 px with the designer sizes. An open
         /// panel adds the chooser height.
         /// </summary>
-        private void fileTypeClose_Click(object sender, System.EventArgs e)
+        private void domainTypeClose_Click(object sender, System.EventArgs e)
         {
-            if(fileTypeClose.Tag is string){
-                string state = (string)fileTypeClose.Tag;
+            if(domainTypeClose.Tag is string){
+                string state = (string)domainTypeClose.Tag;
                 if(state.Equals("closed")){
-                    fileTypePanel.Height = header_back_domain.Height + fileTypeChooser.Height;
-                    fileTypeClose.Tag = "open";
-                    fileTypeClose.Text = "X";
+                    domainTypePanel.Height = header_back_domain.Height + domainTypeChooser.Height;
+                    domainTypeClose.Tag = "open";
+                    domainTypeClose.Text = "X";
                 }else{
-                    fileTypePanel.Height = header_back_domain.Height;
-                    fileTypeClose.Tag = "closed";
-                    fileTypeClose.Text = "^";
+                    domainTypePanel.Height = header_back_domain.Height;
+                    domainTypeClose.Tag = "closed";
+                    domainTypeClose.Text = "^";
                 }
                 arrangeFilters();
             }
@@ -864,11 +864,11 @@ namespace WebMediaSearchPlugin{
         /// per-item change callbacks don't each filter; one pass runs afterward. Domains are not
         /// rebuilt here, since this is the domain chooser itself.
         /// </summary>
-        private void fileTypeCheckBox_CheckStateChanged(object sender, System.EventArgs e)
+        private void domainTypeCheckBox_CheckStateChanged(object sender, System.EventArgs e)
         {
-            if(!fileTypeCheckBox.CheckState.Equals(CheckState.Indeterminate)) {
+            if(!domainTypeCheckBox.CheckState.Equals(CheckState.Indeterminate)) {
                 haltFiltering();
-                fileTypeChooser.setAll(fileTypeCheckBox.Checked);
+                domainTypeChooser.setAll(domainTypeCheckBox.Checked);
                 resumeFiltering(true,false);
             }
         }
@@ -888,7 +888,7 @@ namespace WebMediaSearchPlugin{
             }
         }
 
-        private void fileTypeCheckBox_CheckedChanged(object sender, System.EventArgs e)
+        private void domainTypeCheckBox_CheckedChanged(object sender, System.EventArgs e)
         {
         
         }
