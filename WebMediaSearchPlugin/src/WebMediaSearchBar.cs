@@ -21,7 +21,7 @@ namespace WebMediaSearchPlugin{
         private SearchPluginWrapper thisPlugin;
 
         private Thread currentSearchThread;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label queryLabel;
         private System.Windows.Forms.TextBox textQuery;
         private System.Timers.Timer typingTimer;
         private System.Windows.Forms.Panel optionsPanel;
@@ -122,7 +122,7 @@ namespace WebMediaSearchPlugin{
         /// the contents of this method with the code editor.
         /// </summary>
         private void InitializeComponent(){
-            this.label1 = new System.Windows.Forms.Label();
+            this.queryLabel = new System.Windows.Forms.Label();
             this.textQuery = new System.Windows.Forms.TextBox();
             this.typingTimer = new System.Timers.Timer();
             this.yahoo = new System.Windows.Forms.Label();
@@ -153,14 +153,14 @@ namespace WebMediaSearchPlugin{
             this.dimensionTypePanel.SuspendLayout();
             this.SuspendLayout();
             // 
-            // label1
+            // queryLabel
             // 
-            this.label1.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
-            this.label1.Location = new System.Drawing.Point(8, 8);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(168, 16);
-            this.label1.TabIndex = 11;
-            this.label1.Text = "Online Media Search Query:";
+            this.queryLabel.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+            this.queryLabel.Location = new System.Drawing.Point(8, 8);
+            this.queryLabel.Name = "queryLabel";
+            this.queryLabel.Size = new System.Drawing.Size(168, 16);
+            this.queryLabel.TabIndex = 11;
+            this.queryLabel.Text = "Online Media Search Query:";
             // 
             // textQuery
             // 
@@ -417,7 +417,7 @@ namespace WebMediaSearchPlugin{
             this.Controls.Add(this.domainTypePanel);
             this.Controls.Add(this.optionsPanel);
             this.Controls.Add(this.yahoo);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.queryLabel);
             this.Controls.Add(this.textQuery);
             this.Name = "WebMediaSearchBar";
             this.Size = new System.Drawing.Size(200, 480);
@@ -642,7 +642,7 @@ namespace WebMediaSearchPlugin{
                     mediaTypeCheckBox.CheckState = CheckState.Unchecked;
                 }
             }else{
-                if(!mediaTypeCheckBox.CheckState.Equals(mediaTypeCheckBox.CheckState = CheckState.Indeterminate)){
+                if(!mediaTypeCheckBox.CheckState.Equals(CheckState.Indeterminate)){
                     mediaTypeCheckBox.CheckState = CheckState.Indeterminate;
                 }
             }
@@ -673,7 +673,7 @@ namespace WebMediaSearchPlugin{
                     dimensionTypeCheckBox.CheckState = CheckState.Unchecked;
                 }
             }else{
-                if(!dimensionTypeCheckBox.CheckState.Equals(dimensionTypeCheckBox.CheckState = CheckState.Indeterminate)){
+                if(!dimensionTypeCheckBox.CheckState.Equals(CheckState.Indeterminate)){
                     dimensionTypeCheckBox.CheckState = CheckState.Indeterminate;
                 }
             }
@@ -704,7 +704,7 @@ namespace WebMediaSearchPlugin{
                     domainTypeCheckBox.CheckState = CheckState.Unchecked;
                 }
             }else{
-                if(!domainTypeCheckBox.CheckState.Equals(domainTypeCheckBox.CheckState = CheckState.Indeterminate)){
+                if(!domainTypeCheckBox.CheckState.Equals(CheckState.Indeterminate)){
                     domainTypeCheckBox.CheckState = CheckState.Indeterminate;
                 }
             }

@@ -27,7 +27,7 @@ namespace WebSearchPlugin
         private WebSearchComponent searchComponent;
         private SearchPluginWrapper thisPlugin;
 
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label queryLabel;
         private System.Windows.Forms.TextBox textQuery;
         private System.Timers.Timer typingTimer;
         private System.Windows.Forms.Panel optionsPanel;
@@ -36,7 +36,7 @@ namespace WebSearchPlugin
         private System.Windows.Forms.ComboBox countryBox;
         private System.Windows.Forms.CheckBox checkAdult;
         private System.Windows.Forms.CheckBox checkSimilar;
-        private Label label4;
+        private Label countryLabel;
         private Label searchLabel;
         private Label yahoo;
         private System.ComponentModel.IContainer components;
@@ -84,13 +84,13 @@ namespace WebSearchPlugin
         /// </summary>
         private void InitializeComponent()
         {
-            this.label1 = new System.Windows.Forms.Label();
+            this.queryLabel = new System.Windows.Forms.Label();
             this.textQuery = new System.Windows.Forms.TextBox();
             this.typingTimer = new System.Timers.Timer();
             this.yahoo = new System.Windows.Forms.Label();
             this.checkAdult = new System.Windows.Forms.CheckBox();
             this.optionsPanel = new System.Windows.Forms.Panel();
-            this.label4 = new System.Windows.Forms.Label();
+            this.countryLabel = new System.Windows.Forms.Label();
             this.searchLabel = new System.Windows.Forms.Label();
             this.countryBox = new System.Windows.Forms.ComboBox();
             this.checkSimilar = new System.Windows.Forms.CheckBox();
@@ -100,14 +100,14 @@ namespace WebSearchPlugin
             this.optionsPanel.SuspendLayout();
             this.SuspendLayout();
             // 
-            // label1
+            // queryLabel
             // 
-            this.label1.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.label1.Location = new System.Drawing.Point(8, 8);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(168, 16);
-            this.label1.TabIndex = 11;
-            this.label1.Text = "Web Search Query:";
+            this.queryLabel.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.queryLabel.Location = new System.Drawing.Point(8, 8);
+            this.queryLabel.Name = "queryLabel";
+            this.queryLabel.Size = new System.Drawing.Size(168, 16);
+            this.queryLabel.TabIndex = 11;
+            this.queryLabel.Text = "Web Search Query:";
             // 
             // textQuery
             // 
@@ -145,7 +145,7 @@ namespace WebSearchPlugin
             // optionsPanel
             // 
             this.optionsPanel.BackColor = System.Drawing.SystemColors.Control;
-            this.optionsPanel.Controls.Add(this.label4);
+            this.optionsPanel.Controls.Add(this.countryLabel);
             this.optionsPanel.Controls.Add(this.searchLabel);
             this.optionsPanel.Controls.Add(this.countryBox);
             this.optionsPanel.Controls.Add(this.checkSimilar);
@@ -158,14 +158,14 @@ namespace WebSearchPlugin
             this.optionsPanel.TabIndex = 14;
             this.optionsPanel.Resize += new System.EventHandler(this.optionsPanel_Resize);
             // 
-            // label4
+            // countryLabel
             // 
-            this.label4.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.label4.Location = new System.Drawing.Point(8, 56);
-            this.label4.Name = "label4";
-            this.label4.Size = new System.Drawing.Size(168, 16);
-            this.label4.TabIndex = 17;
-            this.label4.Text = "Country to search in:";
+            this.countryLabel.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.countryLabel.Location = new System.Drawing.Point(8, 56);
+            this.countryLabel.Name = "countryLabel";
+            this.countryLabel.Size = new System.Drawing.Size(168, 16);
+            this.countryLabel.TabIndex = 17;
+            this.countryLabel.Text = "Country to search in:";
             // 
             // searchLabel
             // 
@@ -224,7 +224,7 @@ namespace WebSearchPlugin
             this.BackColor = System.Drawing.Color.White;
             this.Controls.Add(this.optionsPanel);
             this.Controls.Add(this.yahoo);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.queryLabel);
             this.Controls.Add(this.textQuery);
             this.Name = "WebSearchBar";
             this.Size = new System.Drawing.Size(184, 368);
@@ -337,7 +337,7 @@ namespace WebSearchPlugin
                 // including the empty code.
                 int index = 0;
                 for(int i=0;i<countryCodes.Count;i++)
-                    if(cnt.Equals((string) countryCodes[i]))
+                    if(cnt.Equals(countryCodes[i]))
                         index = i;
 
                 // Load the query options into the interface
