@@ -25,13 +25,13 @@ namespace WebMediaSearchPlugin
 		private int rowHeight1 = 50;
 		private ThumbnailShowHandler showThumbnailHandler;
 		private System.Windows.Forms.Label preview_label;
-		private System.Windows.Forms.MenuItem menuItem1;
+		private System.Windows.Forms.MenuItem menuOpenFile;
 		private System.Windows.Forms.ContextMenu rightClickMenu;
-		private System.Windows.Forms.MenuItem menuItem3;
+		private System.Windows.Forms.MenuItem menuOpenDomain;
 
 		private System.ComponentModel.Container components = null;
-		private System.Windows.Forms.MenuItem menuItem4;
-		private System.Windows.Forms.MenuItem menuItem5;
+		private System.Windows.Forms.MenuItem menuSaveFile;
+		private System.Windows.Forms.MenuItem menuSeparator;
 		private System.Timers.Timer waitToDownloadThumb;
 	
 		
@@ -98,9 +98,9 @@ namespace WebMediaSearchPlugin
 					// A header that yields a non-string value marks the label that holds the
 					// thumbnail instead of text.
 					if (result is string)
-						l.Text = (string) ((SearchLibrary.GUI.Header)headers[i]).provideMatch(currentResult);
+						l.Text = (string) result;
 					else
-						preview_label = (Label) l;
+						preview_label = l;
 				}
 
 				preview_url = currentWebResult.getThumbnailURL();
@@ -166,7 +166,7 @@ namespace WebMediaSearchPlugin
 		/// </summary>
 		public void positionControls()
 		{
-			int topMargin = 10;
+			int leftMargin = 10;
 			int interLine = 5;
 			int yLevel = 3;
 
@@ -189,8 +189,8 @@ namespace WebMediaSearchPlugin
 						// amount so that its right edge stays aligned with its header.
 						if (i == 0)
 						{
-							label.Left = topMargin;
-							label.Width = header.width - topMargin;
+							label.Left = leftMargin;
+							label.Width = header.width - leftMargin;
 						}
 						else
 						{
@@ -205,12 +205,12 @@ namespace WebMediaSearchPlugin
 				}
 
 				int blurbspace = 3;
-				label_multiline.Width = Width - (interLine + topMargin);
+				label_multiline.Width = Width - (interLine + leftMargin);
 				// The blurb fills whatever height remains below the primary row, less the gap and
 				// top offset.
 				label_multiline.Height = Height - rowHeight1 - blurbspace - yLevel;
 				label_multiline.Top = rowHeight1 + blurbspace;
-				label_multiline.Left = topMargin + interLine;
+				label_multiline.Left = leftMargin + interLine;
 				if (label_multiline.Visible == false)
 					label_multiline.Visible = true;
 
@@ -233,10 +233,10 @@ namespace WebMediaSearchPlugin
 			this.border = new System.Windows.Forms.Label();
 			this.waitToDownloadThumb = new System.Timers.Timer();
 			this.rightClickMenu = new System.Windows.Forms.ContextMenu();
-			this.menuItem1 = new System.Windows.Forms.MenuItem();
-			this.menuItem3 = new System.Windows.Forms.MenuItem();
-			this.menuItem4 = new System.Windows.Forms.MenuItem();
-			this.menuItem5 = new System.Windows.Forms.MenuItem();
+			this.menuOpenFile = new System.Windows.Forms.MenuItem();
+			this.menuOpenDomain = new System.Windows.Forms.MenuItem();
+			this.menuSaveFile = new System.Windows.Forms.MenuItem();
+			this.menuSeparator = new System.Windows.Forms.MenuItem();
 			((System.ComponentModel.ISupportInitialize)(this.waitToDownloadThumb)).BeginInit();
 			this.SuspendLayout();
 			// 
@@ -269,33 +269,33 @@ namespace WebMediaSearchPlugin
 			// menu items for context menu.
 			//
 			this.rightClickMenu.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-																							this.menuItem1,
-																							this.menuItem4,
-																							this.menuItem5,
-																							this.menuItem3});
+																							this.menuOpenFile,
+																							this.menuSaveFile,
+																							this.menuSeparator,
+																							this.menuOpenDomain});
 			// 
-			// menuItem1
+			// menuOpenFile
 			// 
-			this.menuItem1.Index = 0;
-			this.menuItem1.Text = "Open File";
-			this.menuItem1.Click += new System.EventHandler(this.menuItem1_Click);
+			this.menuOpenFile.Index = 0;
+			this.menuOpenFile.Text = "Open File";
+			this.menuOpenFile.Click += new System.EventHandler(this.menuOpenFile_Click);
 			// 
-			// menuItem3
+			// menuOpenDomain
 			// 
-			this.menuItem3.Index = 3;
-			this.menuItem3.Text = "Open Domain";
-			this.menuItem3.Click += new System.EventHandler(this.menuItem3_Click);
+			this.menuOpenDomain.Index = 3;
+			this.menuOpenDomain.Text = "Open Domain";
+			this.menuOpenDomain.Click += new System.EventHandler(this.menuOpenDomain_Click);
 			// 
-			// menuItem4
+			// menuSaveFile
 			// 
-			this.menuItem4.Index = 1;
-			this.menuItem4.Text = "Save To Computer...";
-			this.menuItem4.Click += new System.EventHandler(this.menuItem4_Click);
+			this.menuSaveFile.Index = 1;
+			this.menuSaveFile.Text = "Save To Computer...";
+			this.menuSaveFile.Click += new System.EventHandler(this.menuSaveFile_Click);
 			// 
-			// menuItem5
+			// menuSeparator
 			// 
-			this.menuItem5.Index = 2;
-			this.menuItem5.Text = "-";
+			this.menuSeparator.Index = 2;
+			this.menuSeparator.Text = "-";
 			// 
 			// DisplayRow
 			// 
@@ -510,9 +510,7 @@ namespace WebMediaSearchPlugin
 		/// </summary>   
 		private void DisplayRow_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
-			// Compares the right-button value through its hash code, which for an enum is its
-			// underlying value.
-			if((int)e.Button == System.Windows.Forms.MouseButtons.Right.GetHashCode())
+			if(e.Button == System.Windows.Forms.MouseButtons.Right)
 			{
 				//if it was the row itself, then show the context menu here
 				if (sender == this)
@@ -528,37 +526,37 @@ namespace WebMediaSearchPlugin
 		}
 
 		/// <summary>
-		/// <para>Method <c>menuItem1_Click</c> handles the "Open File" menu item clicked.</para>
+		/// <para>Method <c>menuOpenFile_Click</c> handles the "Open File" menu item clicked.</para>
 		/// </summary>   
-		private void menuItem1_Click(object sender, System.EventArgs e)
+		private void menuOpenFile_Click(object sender, System.EventArgs e)
 		{
 			//open the url of the web file selected.
 			Internet.OpenBrowser(currentWebResult.getURL());
 		}
 		
 		/// <summary>
-		/// <para>Method <c>menuItem3_Click</c> handles the "Open Domain" menu item clicked.</para>
+		/// <para>Method <c>menuOpenDomain_Click</c> handles the "Open Domain" menu item clicked.</para>
 		/// </summary>   
-		private void menuItem3_Click(object sender, System.EventArgs e)
+		private void menuOpenDomain_Click(object sender, System.EventArgs e)
 		{
 			//open the url of the web domain.
 			Internet.OpenBrowser(currentWebResult.getDomain());
 		}
 		/// <summary>
-		/// <para>Method <c>menuItem4_Click</c> handles the Save To Computer menu item clicked</para>
+		/// <para>Method <c>menuSaveFile_Click</c> handles the Save To Computer menu item clicked</para>
 		/// </summary>   
-		private void menuItem4_Click(object sender, System.EventArgs e)
+		private void menuSaveFile_Click(object sender, System.EventArgs e)
 
 		{
 			//save the file from the internet to the computer.
-			DownloadFile g = new DownloadFile();
+			DownloadFile download = new DownloadFile();
 
 
 			//if the user chose a file location and we downloaded to it
-			if (g.downloadFile(currentWebResult.getURL()))
+			if (download.downloadFile(currentWebResult.getURL()))
 			{
 				//show the screen, and return to where we are
-				g.Show();
+				download.Show();
 			}
 		}
 	}
