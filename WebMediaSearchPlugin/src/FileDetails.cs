@@ -22,8 +22,8 @@ namespace WebMediaSearchPlugin
 		private System.Windows.Forms.Button details_close;
 		private System.Windows.Forms.Label details_panel_header;
 		private System.Windows.Forms.Timer expandTimer;
-		private System.Windows.Forms.LinkLabel action_edit;
-		private System.Windows.Forms.LinkLabel action_gotofolder;
+		private System.Windows.Forms.LinkLabel action_save;
+		private System.Windows.Forms.LinkLabel action_opendomain;
 		private System.Windows.Forms.LinkLabel action_filename;
 		private WebResult selectedWebResult;
 
@@ -53,8 +53,8 @@ namespace WebMediaSearchPlugin
 			this.components = new System.ComponentModel.Container();
 			this.details_panel = new System.Windows.Forms.Panel();
 			this.action_filename = new System.Windows.Forms.LinkLabel();
-			this.action_edit = new System.Windows.Forms.LinkLabel();
-			this.action_gotofolder = new System.Windows.Forms.LinkLabel();
+			this.action_save = new System.Windows.Forms.LinkLabel();
+			this.action_opendomain = new System.Windows.Forms.LinkLabel();
 			this.details_close = new System.Windows.Forms.Button();
 			this.details_panel_header = new System.Windows.Forms.Label();
 			this.expandTimer = new System.Windows.Forms.Timer(this.components);
@@ -66,8 +66,8 @@ namespace WebMediaSearchPlugin
 			this.details_panel.BackColor = System.Drawing.SystemColors.Control;
 			this.details_panel.Controls.AddRange(new System.Windows.Forms.Control[] {
 																						this.action_filename,
-																						this.action_edit,
-																						this.action_gotofolder,
+																						this.action_save,
+																						this.action_opendomain,
 																						this.details_close,
 																						this.details_panel_header});
 			this.details_panel.Location = new System.Drawing.Point(0, 0);
@@ -88,28 +88,28 @@ namespace WebMediaSearchPlugin
 			this.action_filename.TextAlign = System.Drawing.ContentAlignment.TopCenter;
 			this.action_filename.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.action_filename_LinkClicked);
 			// 
-			// action_edit
+			// action_save
 			// 
-			this.action_edit.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
-			this.action_edit.Location = new System.Drawing.Point(16, 56);
-			this.action_edit.Name = "action_edit";
-			this.action_edit.Size = new System.Drawing.Size(136, 16);
-			this.action_edit.TabIndex = 18;
-			this.action_edit.TabStop = true;
-			this.action_edit.Tag = "";
-			this.action_edit.Text = "Save To Computer...";
-			this.action_edit.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.action_edit_LinkClicked);
+			this.action_save.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.action_save.Location = new System.Drawing.Point(16, 56);
+			this.action_save.Name = "action_save";
+			this.action_save.Size = new System.Drawing.Size(136, 16);
+			this.action_save.TabIndex = 18;
+			this.action_save.TabStop = true;
+			this.action_save.Tag = "";
+			this.action_save.Text = "Save To Computer...";
+			this.action_save.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.action_save_LinkClicked);
 			// 
-			// action_gotofolder
+			// action_opendomain
 			// 
-			this.action_gotofolder.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
-			this.action_gotofolder.Location = new System.Drawing.Point(16, 72);
-			this.action_gotofolder.Name = "action_gotofolder";
-			this.action_gotofolder.Size = new System.Drawing.Size(96, 16);
-			this.action_gotofolder.TabIndex = 14;
-			this.action_gotofolder.TabStop = true;
-			this.action_gotofolder.Text = "Open Domain";
-			this.action_gotofolder.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.action_gotofolder_LinkClicked);
+			this.action_opendomain.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.action_opendomain.Location = new System.Drawing.Point(16, 72);
+			this.action_opendomain.Name = "action_opendomain";
+			this.action_opendomain.Size = new System.Drawing.Size(96, 16);
+			this.action_opendomain.TabIndex = 14;
+			this.action_opendomain.TabStop = true;
+			this.action_opendomain.Text = "Open Domain";
+			this.action_opendomain.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.action_opendomain_LinkClicked);
 			// 
 			// details_close
 			// 
@@ -189,10 +189,10 @@ namespace WebMediaSearchPlugin
 		{
 			if (details_close.Tag is string)
 			{
-				string x = (string) details_close.Tag;
+				string state = (string) details_close.Tag;
 				// The tag toggles between "open" and "closed": closed expands to 96, anything else
 				// collapses to the header height.
-				if (x.Equals("closed"))
+				if (state.Equals("closed"))
 				{
 					startAnimation(96);
 					details_close.Tag = "open";
@@ -215,23 +215,23 @@ namespace WebMediaSearchPlugin
 			Internet.OpenBrowser(selectedWebResult.getURL());
 		}
 
-		private void action_gotofolder_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
+		private void action_opendomain_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
 		{
 			string urlString = selectedWebResult.getDomain();
 			Internet.OpenBrowser(urlString);
 		}
 
-		private void action_edit_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
+		private void action_save_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
 		{
 			//save the file from the internet to the computer.
-			DownloadFile files = new DownloadFile();
+			DownloadFile download = new DownloadFile();
 
 
 			//if the user chose a file location and we downloaded to it
-			if (files.downloadFile(selectedWebResult.getURL()))
+			if (download.downloadFile(selectedWebResult.getURL()))
 			{
 				//show the screen, and return to where we are
-				files.Show();
+				download.Show();
 			}
 		}
 			
