@@ -59,17 +59,17 @@ namespace WebMediaSearchPlugin
 		/// Method <c>matches</c> returns true if the dimension area matches a range 
 		/// defined by a filter type.
 		/// </summary>
-		/// <param name="inDomain"> the dimension area as an integer.</param>
+		/// <param name="inArea"> the dimension area as an integer.</param>
 		/// <returns> a boolean value indicating whether the dimensions are within 
 		/// the given range.</returns>
-		public override bool matches(object inDomain)
+		public override bool matches(object inArea)
 		{
 			bool match = false;
 			// Anything that is not a boxed int, including null from a non-web result, never
 			// matches.
-			if(inDomain is int)
+			if(inArea is int)
 			{  
-				int snapArea = (int) inDomain;
+				int snapArea = (int) inArea;
 				// The lower bound is inclusive and the upper bound exclusive, so adjacent ranges
 				// that share a limit never both match the same area.
 				match = snapArea >= minArea && snapArea < maxArea;

@@ -34,19 +34,18 @@ namespace WebMediaSearchPlugin
 				int iSize = ((WebResult) inResult).getFileSize();
 				// Integer division truncates to whole kilobytes first, so a file under 1024 bytes
 				// shows as 0 KB.
-				int tmp = ((int) iSize / 1024);
+				int sizeKB = iSize / 1024;
 				string size;
 				// Values up to exactly 1024 KB stay in KB; for example 3,145,728 bytes gives 3072
 				// KB and shows as 3 MB.
-				if(tmp > 1024) 
+				if(sizeKB > 1024) 
 				{
 					// The MB figure is computed from the already truncated KB value and rounded to
 					// two decimals.
-					size = Math.Round((double) ((double) tmp / 
-						(double) (1024)), 2) + " MB";
+					size = Math.Round((double) sizeKB / 1024, 2) + " MB";
 				}
 				else
-					size = tmp + " KB";
+					size = sizeKB + " KB";
 
 				return size;
 			}
