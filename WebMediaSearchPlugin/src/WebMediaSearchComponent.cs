@@ -305,15 +305,15 @@ namespace WebMediaSearchPlugin
 		//here's where we need to hit up servers for both photo and video searches
 		string url = "http://api.search.yahoo.com/ImageSearchService/V1/imageSearch?appid=YOUR_APP_ID" + "&query=" + Uri.EscapeDataString(query) + "&results=" + maxResults + sAdult;
 		
-		Stream imageStream = Internet.getOnlineStream(url);
+		Stream resultStream = Internet.getOnlineStream(url);
 		ArrayList wRs = new ArrayList();
 		
-		if (imageStream != null)
+		if (resultStream != null)
 {
 			XmlDataDocument doc = new XmlDataDocument();
 			doc.XmlResolver = null;
-			using (imageStream)
-				doc.Load(imageStream);
+			using (resultStream)
+				doc.Load(resultStream);
 			
 			XmlNodeList lstXmlData = doc.GetElementsByTagName("Result") ;
 			
@@ -332,14 +332,14 @@ namespace WebMediaSearchPlugin
 {
 			url = "http://api.search.yahoo.com/VideoSearchService/V1/videoSearch?appid=YOUR_APP_ID" + "&query=" + Uri.EscapeDataString(query) + "&results=" + maxResults + sAdult;
 		
-			imageStream = Internet.getOnlineStream(url);
+			resultStream = Internet.getOnlineStream(url);
 			
-			if (imageStream != null)
+			if (resultStream != null)
 {
 				XmlDataDocument doc = new XmlDataDocument();
 				doc.XmlResolver = null;
-				using (imageStream)
-					doc.Load(imageStream);
+				using (resultStream)
+					doc.Load(resultStream);
 				XmlNodeList lstXmlData = doc.GetElementsByTagName("Result") ;
 				// Offsetting by the image count keeps relevance unique across both lists, e.g. 50
 				// images rank 0-49 and videos start at 50.

@@ -30,7 +30,7 @@ namespace WebMediaSearchPlugin
         public string referrerURL;         //The webpage the image is being displayed on
         public int filesize;               //The size of the image in bytes
         public string fileformat;          //The image format
-        public string mediaType;     //MP3
+        public string mediaType;     //Image or Video
         public int thumbLevel;            //Determines how the thumbnail is handled
                                     // - 3 -- thumbnail is downloaded as soon as its url is set
         public int dimensionArea;
